@@ -45,6 +45,12 @@ while ((line = Console.ReadLine()) != null)
             player.IsInspectingItem = !player.IsInspectingItem;
             break;
         case "squeeze":
+            // Only the player holding an item can use it.
+            if (plushie.playerHeldBy == null)
+            {
+                Console.WriteLine("the plushie is not held");
+                continue;
+            }
             for (int i = words.Length > 1 ? int.Parse(words[1]) : 1; i > 0; i--)
                 plushie.ItemActivate(true, true);
             break;

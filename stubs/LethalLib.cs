@@ -28,7 +28,6 @@ namespace LethalLib.Modules
     {
         public enum LevelTypes
         {
-            None = 0,
             All = -1
         }
     }
