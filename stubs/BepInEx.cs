@@ -100,21 +100,21 @@ namespace BepInEx.Configuration
 
     public class AcceptableValueRange<T> : AcceptableValueBase where T : IComparable
     {
-        public T MinValue { get; }
-        public T MaxValue { get; }
+        private readonly T minValue;
+        private readonly T maxValue;
 
         public AcceptableValueRange(T minValue, T maxValue)
         {
-            MinValue = minValue;
-            MaxValue = maxValue;
+            this.minValue = minValue;
+            this.maxValue = maxValue;
         }
 
         public override object Clamp(object value)
         {
-            if (MinValue.CompareTo(value) > 0)
-                return MinValue;
-            if (MaxValue.CompareTo(value) < 0)
-                return MaxValue;
+            if (minValue.CompareTo(value) > 0)
+                return minValue;
+            if (maxValue.CompareTo(value) < 0)
+                return maxValue;
             return value;
         }
     }

@@ -39,7 +39,7 @@ namespace UnityEngine
 
         public Transform transform { get; }
 
-        public GameObject(string name = "GameObject")
+        public GameObject(string name)
         {
             this.name = name;
             transform = (Transform)AddComponent(typeof(Transform));
@@ -83,20 +83,13 @@ namespace UnityEngine
     public class Transform : Component
     {
         private readonly List<Transform> children = new List<Transform>();
-        private Transform parentTransform;
 
         public Vector3 position { get; set; }
         public Vector3 localScale { get; set; } = new Vector3(1f, 1f, 1f);
 
-        public Transform parent
+        public void SetParent(Transform parent)
         {
-            get => parentTransform;
-            set
-            {
-                parentTransform?.children.Remove(this);
-                parentTransform = value;
-                value?.children.Add(this);
-            }
+            parent.children.Add(this);
         }
 
         /// <summary>
@@ -215,8 +208,12 @@ namespace UnityEngine
                 var target = prefab.transform;
                 foreach (var part in words[1] == "." ? new string[0] : words[1].Split('/'))
                 {
-                    var child = target.Find(part) ?? new GameObject(part).transform;
-                    child.parent = target;
+                    var child = target.Find(part);
+                    if (child == null)
+                    {
+                        child = new GameObject(part).transform;
+                        child.SetParent(target);
+                    }
                     target = child;
                 }
                 target.gameObject.AddComponent(typeof(Object).Assembly.GetType("UnityEngine." + words[2], true));

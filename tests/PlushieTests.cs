@@ -5,7 +5,6 @@
  */
 using System;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using FacilityMeltdown.API;
 using JenyaPlushie;
