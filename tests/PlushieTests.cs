@@ -200,6 +200,10 @@ public class PlushieTests
         player.IsInspectingItem = true;
         Plugin.AnnoyingFactor.Value = 0.3f;
         plushie.Update();
+        // A second plushie on the ground shares the item asset and must not reset the offsets.
+        var other = (GrabbableObject)new GameObject("other").AddComponent(plushie.GetType());
+        other.itemProperties = plushie.itemProperties;
+        other.Update();
         Assert.Contains("[tips] Drop plushie : [G] | Inspect : [Z] | Squeeze plushie : [LMB]", output.ToString());
         Assert.Equal((1f, 66.508f, 0.1f, 0.3f), (plushie.transform.localScale.y, plushie.itemProperties.rotationOffset.x, plushie.itemProperties.positionOffset.y, plushie.useCooldown));
 

@@ -136,12 +136,14 @@ namespace JenyaPlushie
             }
             PanicModeTracker = Plugin.PanicMode;
 
+            // The offsets sit on the item asset that all plushies share, so only a held one sets
+            // them.
             if (playerHeldBy != null && playerHeldBy.IsInspectingItem) 
             {
                 itemProperties.rotationOffset.x = 66.508f;
                 itemProperties.positionOffset.y = 0.1f;
             }
-            else
+            else if (playerHeldBy != null)
             {
                 itemProperties.rotationOffset.x = 23.394f;
                 itemProperties.positionOffset.y = 0.0372f;
