@@ -6,7 +6,6 @@
 using FacilityMeltdown.API;
 using JenyaPlushie;
 using LethalConfig;
-using LethalConfig.ConfigItems;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 

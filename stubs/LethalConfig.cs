@@ -24,13 +24,3 @@ namespace LethalConfig
         }
     }
 }
-
-namespace LethalConfig.ConfigItems
-{
-    /// <summary>
-    /// Holds the namespace that `using LethalConfig.ConfigItems` needs; the plug-in adds no items.
-    /// </summary>
-    public abstract class BaseConfigItem
-    {
-    }
-}

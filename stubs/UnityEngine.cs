@@ -163,13 +163,6 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Holds the name that `using static UnityEngine.Resources` needs; nothing is loaded through it.
-    /// </summary>
-    public static class Resources
-    {
-    }
-
-    /// <summary>
     /// Reads the placeholder bundle: a line `asset NAME` for each asset, then for a prefab the asset
     /// holds, lines `FIELD CHILD-PATH COMPONENT` (`.` is the prefab's root) that build its layout.
     /// </summary>
@@ -221,12 +214,4 @@ namespace UnityEngine
             return asset;
         }
     }
-}
-
-namespace UnityEngine.Events
-{
-    /// <summary>
-    /// Holds the namespace that `using UnityEngine.Events` needs; the plug-in calls nothing in it.
-    /// </summary>
-    public delegate void UnityAction();
 }

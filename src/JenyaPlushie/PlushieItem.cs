@@ -5,10 +5,8 @@
  * Update and ItemActivate all go through it, and the chosen index is what gets saved. Squeeze
  * sounds go through a server RPC that fans out to every client.
  */
-using GameNetcodeStuff;
 using Unity.Netcode;
 using UnityEngine;
-using static UnityEngine.Resources;
 
 
 namespace JenyaPlushie
