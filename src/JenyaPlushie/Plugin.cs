@@ -117,8 +117,8 @@ namespace JenyaPlushie
             Logger.LogInfo("Accessing Jplushie bundle...");
 
             // The bundle file named jplushie is expected in the same folder as this assembly.
-            string AssetIndex = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "jplushie");
-            var bundle = AssetBundle.LoadFromFile(AssetIndex);
+            string bundlePath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "jplushie");
+            var bundle = AssetBundle.LoadFromFile(bundlePath);
 
             Jplushie = bundle.LoadAsset<Item>("Assets/Item/JenyaPlushieItem.asset");
 
@@ -135,10 +135,9 @@ namespace JenyaPlushie
             // config entry.
             if (MinCost.Value > MaxCost.Value) MinCost.Value = MaxCost.Value - 1;
 
-            var scrapListing = Jplushie;
             // Added to the prefab rather than an instance, so every copy spawned from it carries
             // PlushieItem with these settings.
-            var scrapComponent = scrapListing.spawnPrefab.AddComponent<PlushieItem>();
+            var scrapComponent = Jplushie.spawnPrefab.AddComponent<PlushieItem>();
             scrapComponent.grabbable = true;
             scrapComponent.grabbableToEnemies = true;
             scrapComponent.useCooldown = AnnoyingFactor.Value;
@@ -148,7 +147,7 @@ namespace JenyaPlushie
 
             // Links the component to its item asset; PlushieItem.Start later edits this same
             // asset.
-            scrapComponent.itemProperties = scrapListing;
+            scrapComponent.itemProperties = Jplushie;
 
             // The prefab has to be registered with Netcode before it can be spawned over the
             // network and use the RPCs in PlushieItem.
