@@ -72,7 +72,7 @@ namespace JenyaPlushie
         /// </summary>
         public void ManualLog(string mess)
         {
-            if (AllowLogger.Value == true)
+            if (AllowLogger.Value)
                 Logger.LogInfo(mess);
         }
 

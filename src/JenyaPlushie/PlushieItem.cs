@@ -81,15 +81,15 @@ namespace JenyaPlushie
             Plugin.instance.ManualLog($"New face expression choosen: {face}");
 
             // Any index other than 1, 2 or 5, such as 0, falls back to the first face.
-            Material mat = (face) switch
+            Material mat = face switch
             {
-                var i when (i == 1) => Plugin.Face2Mat,
-                var i when (i == 2) => Plugin.Face3Mat,
-                var i when (i == 5) => Plugin.FaceFearMat,
+                1 => Plugin.Face2Mat,
+                2 => Plugin.Face3Mat,
+                5 => Plugin.FaceFearMat,
                 _ => Plugin.Face1Mat
             };
 
-            Plugin.instance.ManualLog($"Applying choosen expression...");
+            Plugin.instance.ManualLog("Applying choosen expression...");
             headRenderer.material = mat;
         }
 
@@ -168,7 +168,7 @@ namespace JenyaPlushie
         public override void SetControlTipsForItem()
         {
             if (Plugin.AllowBitchToBeAnnoying.Value)
-                Plugin.JplushieToolTips[2] = $"Squeeze plushie : [LMB]";
+                Plugin.JplushieToolTips[2] = "Squeeze plushie : [LMB]";
             else
                 Plugin.JplushieToolTips[2] = "";
 
