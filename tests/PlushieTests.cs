@@ -1,6 +1,6 @@
 /*
- * One test a job (J1..J10 of the plan), then the rules and branches they rest on. Each test loads
- * the plug-in and spawns the plushie through the start's own Host.Start, and reads what the
+ * One test for each thing the plug-in does, then the rules and branches they rest on. Each test
+ * loads the plug-in and spawns the plushie through the start's own Host.Start, and reads what the
  * stand-ins show: printed lines, the head's material, the scale, the item asset and the config.
  */
 using System;
