@@ -110,8 +110,13 @@ public static class Host
         return (plushie, new GameObject("Player").AddComponent<PlayerControllerB>());
     }
 
+    public static string Face(GrabbableObject plushie)
+    {
+        return plushie.transform.Find("jenyaPlushie/head").GetComponent<Renderer>().material.name;
+    }
+
     public static string Describe(GrabbableObject plushie)
     {
-        return $"face {plushie.transform.Find("jenyaPlushie/head").GetComponent<Renderer>().material.name}, scale {plushie.transform.localScale}";
+        return $"face {Face(plushie)}, scale {plushie.transform.localScale}";
     }
 }

@@ -36,7 +36,7 @@ namespace BepInEx
     {
         public enum DependencyFlags
         {
-            SoftDependency = 2
+            SoftDependency
         }
 
         public BepInDependency(string DependencyGUID, DependencyFlags Flags)

@@ -74,12 +74,12 @@ public class HUDManager : MonoBehaviour
         Instance = this;
     }
 
-    public void ChangeControlTipMultiple(string[] allLines, bool holdingItem = false, Item itemProperties = null)
+    public void ChangeControlTipMultiple(string[] allLines, bool holdingItem, Item itemProperties)
     {
         Console.WriteLine("[tips] " + string.Join(" | ", allLines));
     }
 
-    public void DisplayTip(string headerText, string bodyText, bool isWarning = false, bool useSave = false, string prefsKey = "LC_Tip1")
+    public void DisplayTip(string headerText, string bodyText, bool isWarning, bool useSave, string prefsKey)
     {
         Console.WriteLine($"[tip] {headerText} {bodyText.Replace("\n", " ")}");
     }
@@ -119,7 +119,7 @@ public class RoundManager : NetworkBehaviour
         Instance = this;
     }
 
-    public void PlayAudibleNoise(Vector3 noisePosition, float noiseRange = 10f, float noiseLoudness = 0.5f, int timesPlayedInSameSpot = 0, bool noiseIsInsideClosedShip = false, int noiseID = 0)
+    public void PlayAudibleNoise(Vector3 noisePosition, float noiseRange, float noiseLoudness, int timesPlayedInSameSpot, bool noiseIsInsideClosedShip, int noiseID)
     {
         Console.WriteLine($"[noise] at {noisePosition}, range {noiseRange.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
     }
@@ -127,7 +127,7 @@ public class RoundManager : NetworkBehaviour
 
 public class Landmine : NetworkBehaviour
 {
-    public static void SpawnExplosion(Vector3 explosionPosition, bool spawnExplosionEffect = false, float killRange = 1f, float damageRange = 1f, int nonLethalDamage = 50, float physicsForce = 0f, GameObject overridePrefab = null, bool goThroughCar = false)
+    public static void SpawnExplosion(Vector3 explosionPosition, bool spawnExplosionEffect, float killRange, float damageRange, int nonLethalDamage, float physicsForce, GameObject overridePrefab, bool goThroughCar)
     {
         Console.WriteLine($"[explosion] at {explosionPosition}");
     }

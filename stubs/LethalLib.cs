@@ -28,7 +28,7 @@ namespace LethalLib.Modules
     {
         public enum LevelTypes
         {
-            All = -1
+            All
         }
     }
 

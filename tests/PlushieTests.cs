@@ -26,11 +26,6 @@ public class PlushieTests
         Console.SetOut(output);
     }
 
-    private static string Face(GrabbableObject plushie)
-    {
-        return plushie.transform.Find("jenyaPlushie/head").GetComponent<Renderer>().material.name;
-    }
-
     private static int Count(string text, string part)
     {
         return text.Split(part).Length - 1;
@@ -84,10 +79,10 @@ public class PlushieTests
         var item = plushie.itemProperties;
         Assert.True(item.restingRotation.y == -90f && item.canBeInspected && item.saveItemVariable && item.allowDroppingAheadOfPlayer);
         Assert.InRange(plushie.GetItemDataToSave(), 0, 2);
-        Assert.Equal($"JMatFace{plushie.GetItemDataToSave() + 1}", Face(plushie));
+        Assert.Equal($"JMatFace{plushie.GetItemDataToSave() + 1}", Host.Face(plushie));
 
         (plushie, _) = Host.Start(false, false, 2);
-        Assert.Equal(("JMatFace3", 2), (Face(plushie), plushie.GetItemDataToSave()));
+        Assert.Equal(("JMatFace3", 2), (Host.Face(plushie), plushie.GetItemDataToSave()));
     }
 
     [Fact]
@@ -96,7 +91,7 @@ public class PlushieTests
         Plugin.PanicMode = true;
         var (plushie, _) = Host.Start(false, false, 1);
 
-        Assert.Equal(("JMatFaceFear", 5), (Face(plushie), plushie.GetItemDataToSave()));
+        Assert.Equal(("JMatFaceFear", 5), (Host.Face(plushie), plushie.GetItemDataToSave()));
     }
 
     [Fact]
@@ -224,7 +219,7 @@ public class PlushieTests
         plushie.ReactToSellingItemOnCounter();
 
         Assert.Contains("[sound] fatFuckSelled", output.ToString());
-        Assert.Equal(("JMatFaceFear", 1), (Face(plushie), plushie.GetItemDataToSave()));
+        Assert.Equal(("JMatFaceFear", 1), (Host.Face(plushie), plushie.GetItemDataToSave()));
     }
 
     [Fact]
@@ -236,7 +231,7 @@ public class PlushieTests
         Assert.True(Plugin.PanicMode);
         plushie.Update();
 
-        Assert.Equal("JMatFaceFear", Face(plushie));
+        Assert.Equal("JMatFaceFear", Host.Face(plushie));
     }
 
     [Fact]
@@ -251,7 +246,7 @@ public class PlushieTests
         plushie.Update();
 
         Assert.InRange(plushie.GetItemDataToSave(), 0, 2);
-        Assert.NotEqual("JMatFaceFear", Face(plushie));
+        Assert.NotEqual("JMatFaceFear", Host.Face(plushie));
     }
 
     [Fact]
